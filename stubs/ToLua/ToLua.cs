@@ -328,8 +328,7 @@ end";
         /// <summary>A nil receiver is reported with the given message, anything else with the exception's.</summary>
         public static int toluaL_exception(IntPtr L, Exception e, object o, string message = null)
         {
-            bool nil = o == null || o is UnityEngine.Object u && !u;
-            return luaL_throw(L, nil && message != null ? message : e.Message);
+            return luaL_throw(L, o == null && message != null ? message : e.Message);
         }
     }
 
