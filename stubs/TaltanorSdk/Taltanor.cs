@@ -6,7 +6,7 @@ using System.Collections.Generic;
 using System.Linq;
 using UnityEngine;
 
-public enum SkuType { Managed, Subscription }
+public enum SkuType { Managed }
 
 public abstract class TaltanorAdapter
 {

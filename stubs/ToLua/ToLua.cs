@@ -82,8 +82,6 @@ end";
             Run(L.LoadFile(path), 0);
         }
 
-        public void DoString(string chunk, string chunkName = "LuaState.DoString") => Run(L.LoadString(chunk, chunkName), 0);
-
         /// <summary>Calls the function below nargs arguments on the stack; a Lua error becomes a LuaException.</summary>
         internal void Run(LuaStatus status, int nargs)
         {
