@@ -69,7 +69,10 @@ function Boom() error('boom') end";
             foreach (var e in events)
             {
                 var data = new PointerEventData();
-                Game.Send(component, e, data);
+                // The EventSystem reaches a component only through the handler interface it declares.
+                var handler = component.GetType().GetInterface("I" + e[2..] + "Handler");
+                Assert.True(handler != null, e);
+                handler.GetMethod(e).Invoke(component, [data]);
                 Assert.Same(data, Got(e));
             }
         }

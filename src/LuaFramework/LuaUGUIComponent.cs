@@ -13,6 +13,7 @@ namespace LuaFramework
         IPointerUpHandler,
         IPointerDownHandler,
         IPointerEnterHandler,
+        IPointerExitHandler,
         IPointerClickHandler
     {
         public void OnPointerUp(PointerEventData eventData)

@@ -12,6 +12,7 @@ namespace LuaFramework
         IPointerUpHandler,
         IPointerDownHandler,
         IPointerEnterHandler,
+        IPointerExitHandler,
         IPointerClickHandler,
         IBeginDragHandler,
         IDragHandler,
