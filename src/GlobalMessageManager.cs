@@ -49,15 +49,15 @@ public class GlobalMessageManager : MonoBehaviour
         // On the launch scene, loading waits 1.5 seconds plus the end of a frame.
         if (SceneManager.GetActiveScene().name == "MainApp_LaunchPage")
         {
-            StartCoroutine(WaitTimeShowSubcre(iapId));
+            StartCoroutine(WaitAndShowSubscriptPopup(iapId));
         }
         else
         {
-            LoadSubScriptPop(iapId);
+            LoadSubscriptPopup(iapId);
         }
     }
 
-    private void LoadSubScriptPop(string iapId)
+    private void LoadSubscriptPopup(string iapId)
     {
         // Skipped while a popup exists; a missing bundle or prefab silently shows nothing.
         if(SubscriptPopupGlobal._subscriptPopupGlobal == null)
@@ -79,10 +79,10 @@ public class GlobalMessageManager : MonoBehaviour
     }
 
 
-    IEnumerator WaitTimeShowSubcre(string iapId)
+    IEnumerator WaitAndShowSubscriptPopup(string iapId)
     {
         yield return new WaitForSeconds(1.5f);
         yield return new WaitForEndOfFrame();
-        LoadSubScriptPop(iapId);
+        LoadSubscriptPopup(iapId);
     }
 }

@@ -50,9 +50,9 @@ public class MainAppLaunchController : MonoBehaviour {
                 AudioManager.Instance.PlayBgMusic(obj.LoadAsset<AudioClip>("bgm" + ran), true);
         });
 
-        InitlLocalSubApp();
+        InitLocalSubApp();
     }
-    private void InitlLocalSubApp() {
+    private void InitLocalSubApp() {
         loadingBarGroup.DOFade(1, 0.2f);
         AppUpdateAndDownloader.Instance.OnProgress = (pro) => {
             print(pro);
@@ -73,7 +73,7 @@ public class MainAppLaunchController : MonoBehaviour {
         print("AddNetworkCheckCallBack");
         PluginManager.Instance.AddNetworkCheckCallBack((message) => {
             print("Network is OK");
-            System.DateTime startTime = System.DateTime.Now; ;
+            System.DateTime startTime = System.DateTime.Now;
             Debug.LogError(">>>>>>>>>>startTime:" + startTime);
 
             if (PluginManager.netAvailable) {
@@ -101,7 +101,7 @@ public class MainAppLaunchController : MonoBehaviour {
                     AppUpdateAndDownloader.Instance.OnNoUpdate = null;
                     AppUpdateAndDownloader.Instance.OnFail = null;
                     Debug.Log("MainAppLauch 更新完成");
-                    System.DateTime endTime = System.DateTime.Now; ;
+                    System.DateTime endTime = System.DateTime.Now;
                     Debug.Log(">>>>>>>>>>endTime:" + endTime);
                     TimeSpan timeSpan = endTime - startTime;
                     // Started after 3 s, the bar creeps to 512 over the remaining 7 s; past 10 s
@@ -134,7 +134,7 @@ public class MainAppLaunchController : MonoBehaviour {
                     Debug.Log("MainAppLauch 更新失败");
                     loadingPro.DOKill();
                     loadingPro.DOAnchorPosX(384f, (LOADING_SIZE - loadingPro.anchoredPosition.x) / LOADING_SIZE * 0.5f);
-                    System.DateTime endTime = System.DateTime.Now; ;
+                    System.DateTime endTime = System.DateTime.Now;
                     Debug.Log(">>>>>>>>>>endTime:" + endTime);
                     TimeSpan timeSpan = endTime - startTime;
                     if (timeSpan.TotalSeconds < maxTime) {
@@ -156,7 +156,7 @@ public class MainAppLaunchController : MonoBehaviour {
             } else {
                 loadingPro.DOKill();
                 loadingPro.DOAnchorPosX(384f, (LOADING_SIZE - loadingPro.anchoredPosition.x) / LOADING_SIZE * 0.5f);
-                System.DateTime endTime = System.DateTime.Now; ;
+                System.DateTime endTime = System.DateTime.Now;
                 Debug.Log(">>>>>>>>>>endTime:" + endTime);
                 TimeSpan timeSpan = endTime - startTime;
                 if (timeSpan.TotalSeconds < maxTime) {

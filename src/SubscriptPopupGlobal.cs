@@ -12,7 +12,7 @@ using SQLiteExtension;
 /// </summary>
 public class SubscriptPopupGlobal : MonoBehaviour
 {
-    private string _EvtStrchoose = string.Empty;
+    private string _chosenPeriod = string.Empty;
     private Dictionary<string, string> _map = new Dictionary<string, string>();
 
 #region Unity Member Method
@@ -88,7 +88,7 @@ public class SubscriptPopupGlobal : MonoBehaviour
         Debug.Log("==========================");
         Debug.Log(_textAsset.text);
         // Product ids must be in week, month, half-year order, since index 0..2 maps to plan 1..3
-        // in OnClickBuy and waitsetshowchoose.
+        // in OnClickBuy and WaitSetShowChoose.
         this._iapTex = JsonUtility.FromJson<IapTexConfig>(_textAsset.text);
         Debug.Log(this._iapTex.IosIapWeek);
         subscriptIds_IOS.Add(this._iapTex.IosIapWeek);
@@ -100,7 +100,7 @@ public class SubscriptPopupGlobal : MonoBehaviour
         this._container.SetAnchoredPosY(-1480);
         // Runs 0.2 s after Awake, so it overrides the SetShowChoose(_ItemIndex) call made in Start
         // with the plan matching _StoreIapId.
-        StartCoroutine(waitsetshowchoose());
+        StartCoroutine(WaitSetShowChoose());
     }
 
     // Use this for initialization
@@ -246,23 +246,23 @@ public class SubscriptPopupGlobal : MonoBehaviour
             }
         }
         
-        // des is built but never assigned to any Text; only _EvtStrchoose is used, as the
+        // des is built but never assigned to any Text; only _chosenPeriod is used, as the
         // analytics "period".
         string des =  string.Empty;
         if (index == 1)
         {
             des = "3 days free trial then <color=#ff5712>$1.99</color> every week";
-            _EvtStrchoose = "weekly";
+            _chosenPeriod = "weekly";
         }
         else if (index == 2)
         {
             des = "3 days free trial then <color=#ff5712>$6.99</color> every month";
-            _EvtStrchoose = "monthly";
+            _chosenPeriod = "monthly";
         }
         else
         {
             des = "3 days free trial then <color=#ff5712>$23.99</color> every half year";
-            _EvtStrchoose = "halfyear";
+            _chosenPeriod = "halfyear";
         }
     }
     
@@ -275,19 +275,19 @@ public class SubscriptPopupGlobal : MonoBehaviour
     /// Falls back to plan 1 if _StoreIapId matches none of the ids, including when it was never
     /// set.
     /// </summary>
-    IEnumerator waitsetshowchoose()
+    IEnumerator WaitSetShowChoose()
     {
         yield return new WaitForSeconds(0.2f);
-        int strTemp = 1;
+        int itemIndex = 1;
         for (int i = 0; i < 3; i++)
         {
             if (subscriptIds_IOS[i] == _StoreIapId)
             {
-                strTemp = i + 1;
+                itemIndex = i + 1;
                 break;
             }
         }
-            SetShowChoose(strTemp);
+            SetShowChoose(itemIndex);
         yield return new WaitForSeconds(0.4f);
     }
 
@@ -303,20 +303,20 @@ public class SubscriptPopupGlobal : MonoBehaviour
         AudioManager.Instance.PlaySoundEffect(_commonClick);
         // On Android an empty id is passed to Subscribe; only iOS picks the id from the selected
         // plan.
-        string mit_Id = string.Empty;
+        string iapId = string.Empty;
         if (Application.platform == RuntimePlatform.Android)
         {
-            mit_Id = string.Empty;
+            iapId = string.Empty;
         }
         else
         {
-            mit_Id = subscriptIds_IOS[_ItemIndex - 1];
+            iapId = subscriptIds_IOS[_ItemIndex - 1];
         }
 
-        Debug.Log(mit_Id);
-        PluginManager.Instance.Subscribe(mit_Id, SkuType.Managed);
+        Debug.Log(iapId);
+        PluginManager.Instance.Subscribe(iapId, SkuType.Managed);
         this._map.Clear();
-        this._map.Add("period", _EvtStrchoose);
+        this._map.Add("period", _chosenPeriod);
 
         PluginManager.Instance.analyticsPlugin.SendEvent("subscription_get_started", this._map);
         showLoading();
