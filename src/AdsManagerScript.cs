@@ -84,8 +84,7 @@ public class AdsManagerScript
     {
         if(Application.platform == RuntimePlatform.Android || Application.platform == RuntimePlatform.IPhonePlayer)
         {
-            bool flag = TALTANORInternalAdapter.getInstance().isRemoteDisableSubscription(index);
-			if(flag)
+			if(TALTANORInternalAdapter.getInstance().isRemoteDisableSubscription(index))
 			{
 				return false;
 			}

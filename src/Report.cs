@@ -16,7 +16,7 @@ public class Report : MonoBehaviour {
 
     void Start () {
         Application.logMessageReceived += HandleLog;
-        AppDomain.CurrentDomain.UnhandledException += new UnhandledExceptionEventHandler(HandleException);       
+        AppDomain.CurrentDomain.UnhandledException += HandleException;       
         _isTest = PluginManager.Instance.internalSDk.isTestMode();
     }
 
@@ -24,7 +24,7 @@ public class Report : MonoBehaviour {
         Exception exception = (Exception)eArgs.ExceptionObject;
         // Routes runtime-level unhandled exceptions through the same path as Unity's logged
         // exceptions.
-        HandleLog(exception.Message.ToString(), exception.StackTrace.ToString(), LogType.Exception);
+        HandleLog(exception.Message, exception.StackTrace.ToString(), LogType.Exception);
     }
 
     void HandleLog(string logString, string stackTrace, LogType type) {
@@ -36,8 +36,8 @@ public class Report : MonoBehaviour {
                 // Analytics gets at most the first 99 characters of the trace.
                 _info.Add("stackTrace", stackTrace.Substring(0, Math.Min(99, stackTrace.Length)));
                 PluginManager.Instance.analyticsPlugin.SendEvent("exception", _info);
-                string[] array = this.getMessageParts(logString);
-                PluginManager.Instance.internalSDk.RecordCustomException(array[0], array[1], stackTrace);
+                string[] parts = this.getMessageParts(logString);
+                PluginManager.Instance.internalSDk.RecordCustomException(parts[0], parts[1], stackTrace);
             }
         }
     }
@@ -46,16 +46,14 @@ public class Report : MonoBehaviour {
     /// Splits on the first colon only, so "Type: msg: more" gives "Type" and "msg: more".
     /// </summary>
     private string[] getMessageParts(string message) {
-        string[] array = message.Split(new char[] {
+        string[] parts = message.Split(new char[] {
             ':'
         }, 2);
-        string[] array2 = array;
-        for (int i = 0; i < array2.Length; i++) {
-            string text = array2[i];
-            array2[i] = text.Trim();
+        for (int i = 0; i < parts.Length; i++) {
+            parts[i] = parts[i].Trim();
         }
-        if (array.Length == 2) {
-            return array;
+        if (parts.Length == 2) {
+            return parts;
         }
         // Without a colon the type defaults to "Exception" and the whole message is kept.
         return new string[]

@@ -81,10 +81,10 @@ public class SubscriptPopupGlobal : MonoBehaviour
 
     void Awake()
     {
-        _subscriptPopupGlobal = base.gameObject;
+        _subscriptPopupGlobal = gameObject;
         isCallingPurchaseSuccess = false;
         gameObject.name = "[SubscriptPopupGlobal]";
-        DontDestroyOnLoad(base.gameObject);
+        DontDestroyOnLoad(gameObject);
         Debug.Log("==========================");
         Debug.Log(_textAsset.text);
         // Product ids must be in week, month, half-year order, since index 0..2 maps to plan 1..3
@@ -108,9 +108,9 @@ public class SubscriptPopupGlobal : MonoBehaviour
     {
         // Tall screens (height/width above 2.09, e.g. 2436/1125 is about 2.17) move the close
         // button down 40 units.
-        if (((float)Screen.height / (float)Screen.width) > 2.09f)
+        if (((float)Screen.height / Screen.width) > 2.09f)
         {
-            Vector3 pos = this._btnClose.anchoredPosition;
+            Vector2 pos = this._btnClose.anchoredPosition;
             pos.y -= 40f;
             this._btnClose.anchoredPosition = pos;
         }
@@ -118,7 +118,7 @@ public class SubscriptPopupGlobal : MonoBehaviour
         this._container.DOAnchorPosY(0, 0.5f).SetEase(Ease.OutCubic).SetDelay(0.2f);
         // Ratios below 1.4 (e.g. 2048/1536 is about 1.33) are treated as tablets and lift the
         // content parent to y 120.
-        if (((float)Screen.height / (float)Screen.width) < 1.4f)//ipad
+        if (((float)Screen.height / Screen.width) < 1.4f)//ipad
         {
             this._content.parent.GetComponent<RectTransform>().DOAnchorPosY(120, 0.01f);
         }
@@ -126,13 +126,11 @@ public class SubscriptPopupGlobal : MonoBehaviour
         // branch is needed because that branch overwrites _txtDes with cnTextDes.
         if (Application.platform == RuntimePlatform.Android)
         {
-            string temp = _txtDes.text;
-            _txtDes.text = temp.Replace("{0}", "Google Play");
+            _txtDes.text = _txtDes.text.Replace("{0}", "Google Play");
         }
         else
         {
-            string temp = _txtDes.text;
-            _txtDes.text = temp.Replace("{0}", "iTunes");
+            _txtDes.text = _txtDes.text.Replace("{0}", "iTunes");
         }
         
         this._map.Clear();
@@ -194,13 +192,11 @@ public class SubscriptPopupGlobal : MonoBehaviour
         }
         if (Application.platform == RuntimePlatform.Android)
         {
-            string temp = _txtDes.text;
-            _txtDes.text = temp.Replace("{0}", "Google Play");
+            _txtDes.text = _txtDes.text.Replace("{0}", "Google Play");
         }
         else
         {
-            string temp = _txtDes.text;
-            _txtDes.text = temp.Replace("{0}", "iTunes");
+            _txtDes.text = _txtDes.text.Replace("{0}", "iTunes");
         }
     }
 

@@ -29,7 +29,7 @@ public class UnityEngine_UI_ExtendImageWrap
 		{
 			LuaInterface.ToLua.CheckArgsCount(L, 1);
 			ExtendImage extendImage = (ExtendImage)LuaInterface.ToLua.CheckObject<ExtendImage>(L, 1);
-			((Graphic)extendImage).SetNativeSize();
+			extendImage.SetNativeSize();
 			result = 0;
 		}
 		catch (System.Exception e)

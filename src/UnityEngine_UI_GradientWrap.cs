@@ -41,10 +41,10 @@ public class UnityEngine_UI_GradientWrap
 			}
 			else if (num == 3 && LuaInterface.TypeChecker.CheckTypes<Color32, Color32>(L, 2))
 			{
-				Gradient gradient2 = (Gradient)LuaInterface.ToLua.CheckObject<Gradient>(L, 1);
-				Color32 c2 = LuaInterface.StackTraits<Color32>.To(L, 2);
-				Color32 color2 = LuaInterface.StackTraits<Color32>.To(L, 3);
-				gradient2.SetColors(c2, color2);
+				Gradient gradient = (Gradient)LuaInterface.ToLua.CheckObject<Gradient>(L, 1);
+				Color32 c = LuaInterface.StackTraits<Color32>.To(L, 2);
+				Color32 color = LuaInterface.StackTraits<Color32>.To(L, 3);
+				gradient.SetColors(c, color);
 				result = 0;
 			}
 			else
@@ -79,9 +79,9 @@ public class UnityEngine_UI_GradientWrap
 			}
 			else if (num == 2 && LuaInterface.TypeChecker.CheckTypes<VertexHelper>(L, 2))
 			{
-				Gradient gradient2 = (Gradient)LuaInterface.ToLua.CheckObject<Gradient>(L, 1);
+				Gradient gradient = (Gradient)LuaInterface.ToLua.CheckObject<Gradient>(L, 1);
 				VertexHelper vh = (VertexHelper)LuaInterface.ToLua.ToObject(L, 2);
-				gradient2.ModifyMesh(vh);
+				gradient.ModifyMesh(vh);
 				result = 0;
 			}
 			else
